@@ -98,10 +98,12 @@ public static class Program
             cells[Cell(player)] = 'H';
         }
 
+        int width = cells.Keys.Select(c => c.x + 1).DefaultIfEmpty(0).Max();
+        int height = cells.Keys.Select(c => c.y + 1).DefaultIfEmpty(0).Max();
         string map = "";
-        for (int y = cells.Keys.Select(c => c.y).DefaultIfEmpty(0).Max(); y >= 0 && cells.Count > 0; y--)
+        for (int y = height - 1; y >= 0; y--)
         {
-            map += new string(Enumerable.Range(0, cells.Keys.Max(c => c.x) + 1).Select(x => cells.GetValueOrDefault((x, y), ' ')).ToArray()) + "\n";
+            map += new string(Enumerable.Range(0, width).Select(x => cells.GetValueOrDefault((x, y), ' ')).ToArray()) + "\n";
         }
 
         string status = "scene " + SceneManager.GetActiveScene().buildIndex;
