@@ -16,6 +16,7 @@ public class Tile : MonoBehaviour
     public GameObject _gameObjectOnTile;
     public bool _occupied = false;
     public TileType _tileType;
+    private bool transitionStarted = false;
 
     public void Init(bool isOffset){
         _renderer.color = isOffset? _offsetColor : _baseColor;
@@ -41,10 +42,11 @@ public class Tile : MonoBehaviour
         Vector2 mousePos = new Vector2(Mathf.Round(Camera.main.ScreenToWorldPoint(Input.mousePosition).x), Mathf.Round(Camera.main.ScreenToWorldPoint(Input.mousePosition).y));
 
         // Uses last frame's occupant, since _gameObjectOnTile is recomputed further down. The
-        // coroutine is started every frame the hero stays on the goal.
+        // transition starts once, however long the hero stays on the goal.
         if (_gameObjectOnTile != null && _tileType == TileType.Goal)
         {
-            if (_gameObjectOnTile.GetComponent<Player>() != null) {
+            if (_gameObjectOnTile.GetComponent<Player>() != null && !transitionStarted) {
+                transitionStarted = true;
                 _gameManager.StartCoroutine(_gameManager.TransitionTo(SceneManager.GetActiveScene().buildIndex + 1));
             }
         }
