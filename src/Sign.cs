@@ -81,12 +81,12 @@ public class Sign : MonoBehaviour
             // waits 0.1 s and plays a blip.
             if (_text[i] == ' ')
             {
-                _currentText += _text[i].ToString();
+                _currentText += _text[i];
             }
             else
             {
                 yield return new WaitForSeconds(0.1f);
-                _currentText += _text[i].ToString();
+                _currentText += _text[i];
 
                 // A cursor follows every character but the last.
                 if (i + 1 != _text.Length)

@@ -118,11 +118,11 @@ public class Tile : MonoBehaviour
                         break;
                     case TileType.Unplacable:
                         _gameObjectOnTile.GetComponent<Grabbable>()._sticked = false;
-                        Debug.LogWarning("CUSTOM ERROR: Tile at " + transform.position.ToString() + " is a wall!");
+                        Debug.LogWarning("CUSTOM ERROR: Tile at " + transform.position + " is a wall!");
                         break;
                     case TileType.BlockMovement:
                         _gameObjectOnTile.GetComponent<Grabbable>()._sticked = false;
-                        Debug.LogWarning("CUSTOM ERROR: Tile at " + transform.position.ToString() + " is a pit!");
+                        Debug.LogWarning("CUSTOM ERROR: Tile at " + transform.position + " is a pit!");
                         break;
                     case TileType.Sticky:
                         _gameObjectOnTile.GetComponent<Grabbable>()._sticked = true;
